@@ -1,0 +1,746 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
+using Sage.Data.AOF;
+using Sage.AOF;
+using Sage.Data.CRE;
+using Sage.CRE.CloudConnector.Integration.Interfaces.DataContracts;
+using System.Security;
+using Sage.Logging;
+using Sage.Business.CRE;
+using Sage.Data.CRE.Marshal;
+using System.Data;
+using Sage.MINOVIO.ReportAccessor.Data;
+
+namespace Sage.MINOVIO.ReportAccessor
+{
+    /// <summary>
+    /// Xml Element that is returned to CRE from Print_To_Accessor requests.
+    /// </summary>
+    public class ReportListElement
+    {
+        /// <summary>
+        /// Report access status enumeration.
+        /// </summary>
+        private enum ReportAccessStatusEnum : int
+        {
+            ReportAccessFailed = 0,
+            ReportAccessSuccessful
+        };
+
+        #region Report List Element Properties
+
+        private ReportAccessStatusEnum _status = ReportAccessStatusEnum.ReportAccessSuccessful;
+        /// <summary>
+        /// Report Status.
+        /// </summary>
+        private ReportAccessStatusEnum Status
+        {
+            get { return _status; }
+            set { _status = value; }
+        }
+
+        /// <summary>
+        /// Gets or sets the report access status as boolean.
+        /// </summary>
+        /// <value>
+        /// <c>true</c> if report access was successful, <c>false</c> if report access failed.
+        /// </value>
+        public bool StatusAsBoolean
+        {
+            get
+            {
+                return (_status == ReportAccessStatusEnum.ReportAccessSuccessful) ? true : false;
+            }
+
+            set
+            {
+                _status = (value) ? ReportAccessStatusEnum.ReportAccessSuccessful : ReportAccessStatusEnum.ReportAccessFailed;
+            }
+        }
+
+        private string _message = "Report list was generated successfully.";
+        /// <summary>
+        /// Response Message.
+        /// </summary>
+        public string Message
+        {
+            get { return _message; }
+            set { _message = value; }
+        }
+
+        private List<ReportListItemElement> _reportListItemElements = new List<ReportListItemElement>();
+        /// <summary>
+        /// Report list items.
+        /// </summary>
+        public List<ReportListItemElement> ReportListItemElements
+        {
+            get
+            {
+                if (_reportListItemElements == null)
+                    _reportListItemElements = new List<ReportListItemElement>();
+                return _reportListItemElements;
+            }
+            set
+            {
+                _reportListItemElements = new List<ReportListItemElement>();
+                foreach (var reportListItemElement in value)
+                {
+                    AddReportListItemElement(reportListItemElement);
+                }
+            }
+        }
+
+        private ReportListElement(ReportAccessStatusEnum status, string message, List<ReportListItemElement> reportListItemElements)
+        {
+            Status = status;
+            Message = message;
+            ReportListItemElements = reportListItemElements;
+        }
+
+        private ReportListElement(ReportListElement reportListElement)
+            : this(reportListElement.Status, reportListElement.Message, reportListElement.ReportListItemElements)
+        {
+        }
+
+        public ReportListElement()
+        {
+        }
+
+        #endregion // Report List Element Properties.
+
+        #region Public Methods
+
+        /// <summary>
+        /// Adds the report list item element.
+        /// </summary>
+        /// <param name="reportListItemElement">The report list item element.</param>
+        public void AddReportListItemElement(ReportListItemElement reportListItemElement)
+        {
+            ReportListItemElements.Add(new ReportListItemElement(reportListItemElement));
+        }
+
+        /// <summary>
+        /// Adds the report list item element list.
+        /// </summary>
+        /// <param name="reportListItemElements">The report list item elements.</param>
+        public void AddReportListItemElementList(List<ReportListItemElement> reportListItemElements)
+        {
+            foreach (var reportListItemElement in reportListItemElements)
+            {
+                AddReportListItemElement(reportListItemElement);
+            }
+        }
+
+        /// <summary>
+        /// Returns the XML representation.
+        /// </summary>
+        /// <returns></returns>
+        public XElement ToXML()
+        {
+            XElement reportListElementElement =
+                new XElement("ReportList",
+                    new XAttribute("Status", this.StatusAsBoolean),
+                    new XAttribute("Message", this.Message));
+
+            if (this.ReportListItemElements.Count > 0)
+            {
+                List<XElement> reportListItemXmlElements = new List<XElement>();
+
+                foreach (ReportListItemElement reportListItemElement in this.ReportListItemElements)
+                {
+                    reportListItemXmlElements.Add(new XElement(reportListItemElement.ToXML()));
+                }
+
+                XElement reportListItemElementsElement = new XElement("ReportListItems", reportListItemXmlElements.ToArray());
+                reportListElementElement.Add(reportListItemElementsElement);
+            }
+
+            return reportListElementElement;
+        }
+
+        /// <summary>
+        /// Returns the string representation.
+        /// </summary>
+        /// <returns></returns>
+        public override string ToString()
+        {
+            return this.ToXML().ToString();
+        }
+
+        #endregion // Public Methods.
+    }
+
+    internal class InternalReportList
+    {
+        private List<InternalApplication> _reportApps;
+        private ushort _numApps;
+        private ushort _numReportNames;
+
+        public List<InternalApplication> ReportApps
+        {
+            get
+            {
+                if (_reportApps == null)
+                    _reportApps = new List<InternalApplication>();
+                return _reportApps;
+            }
+        }
+
+        public void AddApplication(InternalApplication newApp)
+        {
+            ReportApps.Add(newApp);
+            _numApps++;
+            _numReportNames += newApp._numReportNames;
+        }
+    }
+
+    public class DataFolderListProvider
+    {
+        #region Class Member Variables
+
+        string _username;
+        bool _validAppAdmin;
+
+        #endregion
+
+        #region Constructor(s) & Destructor
+
+        /// <summary>
+        /// Initializes a new instance of the DataFolderListProvider class.
+        /// </summary>
+        public DataFolderListProvider(string username, SecureString password, bool validAppAdmin)
+        {
+            _username = username;
+            _validAppAdmin = validAppAdmin;
+        }
+
+        #endregion
+
+        #region Public Methods
+
+        /// <summary>
+        /// Gets an array of DataFolder objects.
+        /// </summary>
+        /// <returns>Array of DataFolder objects</returns>
+        public Connection[] GetDataFolderList()
+        {
+            //get the list of company records
+            CompanyList clist = CompanyList.GetList();
+
+            //get the temp list of data folders from all of the companies
+            List<string> aTempMasterFolderList = new List<string>();
+            foreach (Company comp in clist.Companies)
+            {
+                foreach(DataFolderHintPath aPath in comp.DataFolders)
+                {
+                    if (!aTempMasterFolderList.Contains(aPath.DataFolderPath.ToUpper()))
+                    {
+                        aTempMasterFolderList.Add(aPath.DataFolderPath.ToUpper());
+                    }
+                }
+            }
+
+            //create the list to return
+            List<Connection> data_folders = new List<Connection>();
+
+            //try to build the list of data folders that this user has access to
+            try
+            {
+                DataTable aRoleActivityTable = DataHelpers.GetSecurityRoleActivitiesForCompany();
+
+                if ((aRoleActivityTable != null) && (aRoleActivityTable.Rows != null) && (aRoleActivityTable.Rows.Count > 0))
+                {
+                    //get the table of users roles
+                    DataTable aUserRolesTable = DataHelpers.GetRolesForSecurityUser(this._username);
+
+                    //check to see if we got a valid role table
+                    if (((Utility.IsSecurityEnabled()) && (aUserRolesTable != null) && (aUserRolesTable.Rows != null) && (aUserRolesTable.Rows.Count > 0)) ||
+                        (!Utility.IsSecurityEnabled()) )
+                    {
+                        //loop through the role activity list
+                        foreach (DataRow aRoleActivityRow in aRoleActivityTable.Rows)
+                        {
+                            if (DataHelpers.IsSecurityRoleActivityAccessible(aUserRolesTable, aRoleActivityRow, this._validAppAdmin))
+                            {
+                                string aDataFolderValueAsString = string.Empty;
+                                string aDataFolderPath = string.Empty;
+
+                                //should be a good row, now determine the integer value and convert
+                                if (DataHelpers.IsValidDataFolder(aRoleActivityRow, out aDataFolderValueAsString, out aDataFolderPath))
+                                {
+                                    Connection newDataFolder = new Connection(aDataFolderValueAsString, aDataFolderPath.ToUpper(), aDataFolderPath.ToUpper());
+
+                                    //check to see if this data folder is in our master list
+                                    if (aTempMasterFolderList.Contains(aDataFolderPath.ToUpper()))
+                                    {
+                                        //check to see if this folder has been assigned to the user
+                                        if (!data_folders.Contains(newDataFolder))
+                                        {
+                                            data_folders.Add(newDataFolder);
+                                        }
+                                    }
+                                }
+                            }
+                        } //end foreach
+                    }  //end if
+                }  //end if
+            }
+            catch
+            {
+                string error = string.Format(StringResource.DataFolderListError, this._username);
+                throw new DataFolderListProviderException(error);
+            }
+
+            return data_folders.ToArray();
+        }
+
+        #endregion // Public Methods
+
+        #region DataFolderListProviderException Class
+
+        private class DataFolderListProviderException : Exception
+        {
+            public DataFolderListProviderException(string message)
+                : base(message) { }
+
+            public DataFolderListProviderException(string message, Exception innerException)
+                : base(message, innerException) { }
+        }
+
+        #endregion
+    }
+
+    /// <summary>
+    /// Provides job list from Job Cost database.
+    /// </summary>
+    public static class JobListProvider
+    {
+        /// <summary>
+        /// Gets an array of Job objects.
+        /// </summary>
+        /// <returns>Array of Job objects</returns>
+        public static Job[] GetJobs()
+        {
+            List<Job> jobs = new List<Job>();
+
+            //custom select query to retrieve the different fields
+            System.Data.DataTable dtJobs = null;
+            try
+            {
+                dtJobs = GetJobsDataTable();
+            }
+            catch (Exception ex)
+            {
+                FormattingService formattingService = new FormattingService();
+                LogEntry aEntry = new LogEntry();
+                aEntry.LogType = LogType.Error;
+                aEntry.Severity = LogSeverity.Error;
+                aEntry.Task = formattingService.ReplaceDescriptions(string.Format(StringResource.GetJobRecords));
+                string aPE = formattingService.ReplaceDescriptions(string.Format(StringResource.ErrorRetrievingJobs));
+                aEntry.Message = aPE;
+                aEntry.Details = ex.ToString();
+                aEntry.Create();
+
+                if (ex.Message.Equals("File in use"))
+                {
+                    aPE = string.Format(StringResource.ErrorJCMInUse);
+                }
+                else if (ex.Message.Equals("Corrupt data"))
+                {
+                    aPE = string.Format(StringResource.ErrorJCMCorrupt);
+                }
+                else if (ex.Message.Contains("The table") && ex.Message.Contains("is not available in this Sage CRE data provider connection"))
+                {
+                    aPE = string.Format(StringResource.ErrorJCMNotFound);
+                }
+
+                throw new JobListProviderException(aPE, ex);
+            }
+
+            if ((dtJobs != null) && (dtJobs.Rows != null))
+            {
+                //default empty string
+                string aJobLocator = string.Empty;
+
+                try
+                {
+                    foreach (DataRow aRow in dtJobs.Rows)
+                    {
+                        //default empty string
+                        aJobLocator = string.Empty;
+
+                        aJobLocator = aRow["JOB"].ToString();
+
+                        //construct a converted record
+                        InternalContact aContact = new InternalContact();
+                        aContact.UniqueIdentifier = aJobLocator;
+                        aContact.Name = aJobLocator;
+                        aContact.Description = aRow["JDESC"].ToString();
+                        aContact.Status = GetStatusValue(aRow["JSTATUS"].ToString());
+                        aContact.Address1 = aRow["JADDR1"].ToString();
+                        aContact.Address2 = aRow["JADDR2"].ToString();
+                        aContact.City = aRow["JCITY"].ToString();
+                        aContact.State = aRow["JSTATE"].ToString();
+                        aContact.PostalCode = aRow["JZIP"].ToString();
+                        aContact.Phone = aRow["JSPHN"].ToString();
+                        aContact.Fax = aRow["JFPHN"].ToString();
+                        aContact.Mobile = aRow["JPHN"].ToString();
+
+                        jobs.Add(aContact.GetAsJob());
+                    }
+                }
+                catch (Exception ex)
+                {
+                    FormattingService formattingService = new FormattingService();
+                    LogEntry aEntry = new LogEntry();
+                    aEntry.LogType = LogType.Error;
+                    aEntry.Severity = LogSeverity.Error;
+                    aEntry.Task = formattingService.ReplaceDescriptions(string.Format(StringResource.GetJobRecords));
+
+                    string aPE = formattingService.ReplaceDescriptions(string.Format(StringResource.ErrorReadingJobData));
+
+                    if (!string.IsNullOrEmpty(aJobLocator))
+                        aPE += aJobLocator;
+
+                    aEntry.Message = aPE;
+                    aEntry.Details = ex.ToString();
+                    aEntry.Create();
+
+                    throw new JobListProviderException(aPE, ex);
+                }
+            }
+
+            return jobs.ToArray();
+        }
+
+        private static System.Data.DataTable GetJobsDataTable()
+        {
+            //default value
+            System.Data.DataTable aJobTable = null;
+
+            Sage.Data.AOF.DataAccessor accessor = new DataAccessor(CRESessionFactory.GetCRESession().CompanyDataFolderConnection);
+
+            //create the command provider
+            JCCommandProvider commandProvider = new JCCommandProvider();
+
+            //create a new working set
+            WorkingSet ws = new WorkingSet();
+
+            //assign the table to the return object
+            aJobTable = accessor.GetDataTable(commandProvider.Command("spJCAllJobsSummary"), ws);
+
+            ws.Dispose();
+
+            return aJobTable;
+        }
+
+        private static string GetStatusValue(string statusAsString)
+        {
+            string retVal = string.Empty;
+            int statusValue;
+            if (Int32.TryParse(statusAsString, out statusValue))
+            {
+                //select mapping value
+                switch (statusValue)
+                {
+                    case 1:
+                        {
+                            retVal = "Unstarted";
+                            break;
+                        }
+
+                    case 2:
+                        {
+                            retVal = "In progress";
+                            break;
+                        }
+
+                    case 3:
+                        {
+                            retVal = "Closed";
+                            break;
+                        }
+                    default:
+                        break;
+                }
+            }
+
+            return retVal;
+        }
+
+        #region JobListProviderException Class
+
+        /// <summary>
+        /// Provides specific information about job list failures.
+        /// </summary>
+        #region Serializable
+
+        [Serializable]
+        #endregion
+        public class JobListProviderException : Exception
+        {
+            /// <summary>
+            /// Initializes a new instance of the JobListProviderException
+            /// class with default properties.
+            /// </summary>
+            public JobListProviderException()
+                : base() { }
+            /// <summary>
+            /// Initializes a new instance of the JobListProviderException
+            /// class with a specified message.
+            /// </summary>
+            /// <param name="message">Message associated with the exception</param>
+            public JobListProviderException(string message)
+                : base(message) { }
+            /// <summary>
+            /// Initializes a new instance of the JobListProviderException
+            /// class with a specified message and inner exception.
+            /// </summary>
+            /// <param name="message">Message associated with the exception</param>
+            /// <param name="innerException">The inner exception</param>
+            public JobListProviderException(string message, Exception innerException)
+                : base(message, innerException) { }
+            /// <summary>
+            /// Initializes a new instance of the JobListProviderException
+            /// class with serialized data.
+            /// </summary>
+            /// <param name="info">the System.Runtime.Serialization.SerializationInfo
+            /// that holds the serialized object data about the exception being
+            /// thrown</param>
+            /// <param name="context">the System.Runtime.Serialization.StreamingContext
+            /// that contains contextual information about the source or destination</param>
+            protected JobListProviderException(System.Runtime.Serialization.SerializationInfo info,
+                System.Runtime.Serialization.StreamingContext context)
+                : base(info, context) { }
+        }
+
+        #endregion
+
+    }
+
+    public class ReportParameterElement
+    {
+        #region Report Parameter Element Properties
+
+        private string _identifier = string.Empty;
+        /// <summary>
+        /// Identifier.
+        /// </summary>
+        public string Identifier
+        {
+            get { return _identifier; }
+            set { _identifier = value; }
+        }
+
+        private bool _isRequired = true;
+        /// <summary>
+        /// Required.
+        /// </summary>
+        public bool IsRequired
+        {
+            get { return _isRequired; }
+            set { _isRequired = value; }
+        }
+
+        private string _paramName = string.Empty;
+        /// <summary>
+        /// Parameter Name.
+        /// </summary>
+        public string ParamName
+        {
+            get { return _paramName; }
+            set { _paramName = value; }
+        }
+
+        private string _paramType = string.Empty;
+        /// <summary>
+        /// Parameter Type.
+        /// </summary>
+        public string ParamType
+        {
+            get { return _paramType; }
+            set { _paramType = value; }
+        }
+
+        private bool? _isReportDate = null;
+        /// <summary>
+        /// Attribute for parameter type "Date".
+        /// </summary>
+        public bool? IsReportDate
+        {
+            get { return _isReportDate; }
+            set { _isReportDate = value; }
+        }
+
+        private string _paramLabel = null;
+        /// <summary>
+        /// Label used for the parameter in the XML.
+        /// </summary>
+        public string ParamLabel
+        {
+            get { return _paramLabel; }
+            set { _paramLabel = value; }
+        }
+
+        public ReportParameterElement(string identifier, bool isRequired, string paramName, string paramType, bool? isReportDate, string paramLabel)
+        {
+            this.Identifier = identifier;
+            this.IsRequired = isRequired;
+            this.ParamName = paramName;
+            this.ParamType = paramType;
+            this.IsReportDate = isReportDate;
+            this.ParamLabel = paramLabel;
+        }
+
+        public ReportParameterElement(string identifier, bool isRequired, string paramName, string paramType, bool? isReportDate)
+            : this(identifier, isRequired, paramName, paramType, isReportDate, null)
+        {
+        }
+
+        public ReportParameterElement(string identifier, bool isRequired, string paramName, string paramType, string paramLabel)
+            : this(identifier, isRequired, paramName, paramType, null, paramLabel)
+        {
+        }
+
+        public ReportParameterElement(string identifier, bool isRequired, string paramName, string paramType)
+            : this(identifier, isRequired, paramName, paramType, null, null)
+        {
+        }
+
+        public ReportParameterElement(string identifier, string paramName, string paramType, bool? isReportDate, string paramLabel)
+            : this(identifier, true, paramName, paramType, isReportDate, paramLabel)
+        {
+        }
+
+        public ReportParameterElement(string identifier, string paramName, string paramType, bool? isReportDate)
+            : this(identifier, paramName, paramType, isReportDate, null)
+        {
+        }
+
+        public ReportParameterElement(string identifier, string paramName, string paramType, string paramLabel)
+            : this(identifier, paramName, paramType, null, paramLabel)
+        {
+        }
+
+        public ReportParameterElement(string identifier, string paramName, string paramType)
+            : this(identifier, paramName, paramType, null, null)
+        {
+        }
+
+        public ReportParameterElement(ReportParameterElement reportParamElement)
+            : this(reportParamElement.Identifier, reportParamElement.IsRequired, reportParamElement.ParamName, reportParamElement.ParamType, reportParamElement.IsReportDate, reportParamElement.ParamLabel)
+        {
+        }
+
+        public ReportParameterElement()
+        {
+        }
+
+        #endregion // Report Parameter Element Properties.
+
+        #region Public Methods
+
+        /// <summary>
+        /// Returns the XML representation.
+        /// </summary>
+        /// <returns></returns>
+        public XElement ToXML()
+        {
+            XElement aReportParamElement =
+                new XElement("ReportParameter",
+                    new XAttribute("ID", Identifier),
+                    new XAttribute("IsRequired", IsRequired),
+                    new XAttribute("ParamName", ParamName),
+                    new XAttribute("ParamType", ParamType));
+
+            if(IsReportDate != null)
+                aReportParamElement.SetAttributeValue("IsReportDate", this.IsReportDate.Value);
+
+            if(!String.IsNullOrEmpty(ParamLabel))
+                aReportParamElement.SetAttributeValue("ParamLabel", this.ParamLabel);
+
+            return aReportParamElement;
+        }
+
+        /// <summary>
+        /// Returns the string representation.
+        /// </summary>
+        /// <returns></returns>
+        public override string ToString()
+        {
+            return this.ToXML().ToString();
+        }
+
+        #endregion // Public Methods.
+    }
+
+    internal abstract class TableListForFilter
+    {
+        protected List<KeyValuePair<string, string>> tableList = new List<KeyValuePair<string, string>>();
+
+        public List<KeyValuePair<string, string>> TableList
+        {
+            get
+            {
+                return this.tableList;
+            }
+        }
+
+        protected void AddTable(string fileType, string recordType)
+        {
+            this.tableList.Add(new KeyValuePair<string, string>(fileType, recordType));
+        }
+    }
+
+    internal class ABTableListForJobFilter : TableListForFilter
+    {
+        #region Public Constructors public Constructors
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public ABTableListForJobFilter()
+            : base()
+        {
+            //No filters avaiable for AB
+        }
+
+        #endregion
+    }
+
+    internal class ARTableListForJobFilter : TableListForFilter
+    {
+        #region Public Constructors public Constructors
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public ARTableListForJobFilter(Sage.Data.DescriptionModeEnum descMode)
+            : base()
+        {
+            base.AddTable("ARA", (descMode == Sage.Data.DescriptionModeEnum.Code) ? "RECORD_1" : "STATUS");
+            base.AddTable("ARA", (descMode == Sage.Data.DescriptionModeEnum.Code) ? "RECORD_2" : "ACTIVITY");
+            base.AddTable("ARA", (descMode == Sage.Data.DescriptionModeEnum.Code) ? "RECORD_3" : "DISTRIBUTION");
+            base.AddTable("ARM", (descMode == Sage.Data.DescriptionModeEnum.Code) ? "RECORD_5" : "CORRESPONDENCE");
+            base.AddTable("ART", (descMode == Sage.Data.DescriptionModeEnum.Code) ? "RECORD_1" : "TRANSACTION");
+        }
+        #endregion
+    }
+
+    internal class APTableListForJobFilter : TableListForFilter
+    {
+        #region Public Constructors public Constructors
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public APTableListForJobFilter(Sage.Data.DescriptionModeEnum descMode)
+            : base()
+        {
+            base.AddTable("API", (descMode == Sage.Data.DescriptionModeEnum.Code) ? "RECORD_2" : "DISTRIBUTION");
+            base.AddTable("APL", (descMode == Sage.Data.DescriptionModeEnum.Code) ? "RECORD_1" : "LIEN_WAIVER");
+            base.AddTable("APM", (descMode == Sage.Data.DescriptionModeEnum.Code) ? "RECORD_2" : "DISTRIBUTION");
+        }
+        #endregion
+    }
+
+}
