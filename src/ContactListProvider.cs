@@ -14,7 +14,6 @@ using Sage.Data.AOF.Common;
 using Sage.CRE.CloudConnector.Integration.Interfaces;
 using Sage.CRE.CloudConnector.Integration.Interfaces.DataContracts;
 
-using Sage.MINOVIO.ReportAccessor.Common;
 using Sage.MINOVIO.ReportAccessor.Data;
 
 

@@ -198,6 +198,53 @@ namespace Sage.MINOVIO.ReportAccessor
     }
 
     /// <summary>
+    /// One file name of a file type.
+    /// </summary>
+    public class FileNameElement
+    {
+        private string _fileName = string.Empty;
+
+        public string FileName
+        {
+            get
+            {
+                return _fileName;
+            }
+            set
+            {
+                _fileName = value;
+            }
+        }
+
+        public FileNameElement(string fileName)
+        {
+            FileName = fileName;
+        }
+
+        public FileNameElement(FileNameElement fileNameElement) :
+            this(fileNameElement.FileName)
+        {
+        }
+
+        public System.Xml.Linq.XElement ToXML()
+        {
+            return new System.Xml.Linq.XElement("FileName", new System.Xml.Linq.XAttribute("Name", this.FileName));
+        }
+
+        public override string ToString()
+        {
+            return this.ToXML().ToString();
+        }
+    }
+
+    /// <summary>
+    /// One report of an InternalCategory.
+    /// </summary>
+    internal class InternalReport
+    {
+    }
+
+    /// <summary>
     /// _numReportNames is kept in step with Reports only when AddReport is used. Adding to Reports
     /// directly leaves the count stale.
     /// </summary>

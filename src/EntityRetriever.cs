@@ -216,10 +216,14 @@ namespace Sage.MINOVIO.ReportAccessor
         /// <summary>
         /// Loads the requested assembly by its simple name, the text before the first comma, as
         /// &lt;sharedPath&gt;\&lt;name&gt;.dll. Any failure is wrapped in EntryRetrieverException.
+        /// Satellite resource assemblies are left unresolved, so the resource manager falls back to
+        /// the neutral resources; otherwise reading the error text would call this handler again.
         /// </summary>
         private static Assembly AssemblyResolveHandler(Object sender, ResolveEventArgs e)
         {
             Assembly returnAssembly = null;
+            if (new AssemblyName(e.Name).Name.EndsWith(".resources"))
+                return null;
             try
             {
                 string[] fullAssemblyInfo = e.Name.Split(',');

@@ -172,6 +172,169 @@ namespace Sage.MINOVIO.ReportAccessor
         #endregion // Public Methods.
     }
 
+    /// <summary>
+    /// One report of the report list, with its parameters and data files.
+    /// </summary>
+    public class ReportListItemElement
+    {
+        #region Report List Item Element Properties
+
+        private string _identifier = string.Empty;
+        /// <summary>
+        /// Identifier.
+        /// </summary>
+        public string Identifier
+        {
+            get { return _identifier; }
+            set { _identifier = value; }
+        }
+
+        private string _reportName = string.Empty;
+        /// <summary>
+        /// Report Name.
+        /// </summary>
+        public string ReportName
+        {
+            get { return _reportName; }
+            set { _reportName = value; }
+        }
+
+        private ReportTypeEnum _reportType = ReportTypeEnum.UndefinedType;
+        /// <summary>
+        /// Report Type.
+        /// </summary>
+        public ReportTypeEnum ReportType
+        {
+            get { return _reportType; }
+            set { _reportType = value; }
+        }
+
+        private List<ReportParameterElement> _reportParameterElements = new List<ReportParameterElement>();
+        /// <summary>
+        /// Report parameters. Assigning a list keeps copies of its elements.
+        /// </summary>
+        public List<ReportParameterElement> ReportParameterElements
+        {
+            get
+            {
+                if (_reportParameterElements == null)
+                    _reportParameterElements = new List<ReportParameterElement>();
+                return _reportParameterElements;
+            }
+            set
+            {
+                _reportParameterElements = new List<ReportParameterElement>();
+                foreach (var reportParameterElement in value)
+                {
+                    AddReportParameterElement(reportParameterElement);
+                }
+            }
+        }
+
+        private List<DataFileElement> _dataFileElements = new List<DataFileElement>();
+        /// <summary>
+        /// Data files. Assigning a list keeps copies of its elements.
+        /// </summary>
+        public List<DataFileElement> DataFileElements
+        {
+            get
+            {
+                if (_dataFileElements == null)
+                    _dataFileElements = new List<DataFileElement>();
+                return _dataFileElements;
+            }
+            set
+            {
+                _dataFileElements = new List<DataFileElement>();
+                foreach (var dataFileElement in value)
+                {
+                    AddDataFileElement(dataFileElement);
+                }
+            }
+        }
+
+        public ReportListItemElement(string identifier, string reportName, ReportTypeEnum reportType,
+            List<ReportParameterElement> reportParameterElements, List<DataFileElement> dataFileElements)
+        {
+            Identifier = identifier;
+            ReportName = reportName;
+            ReportType = reportType;
+            ReportParameterElements = reportParameterElements;
+            DataFileElements = dataFileElements;
+        }
+
+        public ReportListItemElement(ReportListItemElement reportListItemElement)
+            : this(reportListItemElement.Identifier, reportListItemElement.ReportName, reportListItemElement.ReportType,
+                   reportListItemElement.ReportParameterElements, reportListItemElement.DataFileElements)
+        {
+        }
+
+        public ReportListItemElement()
+        {
+        }
+
+        #endregion // Report List Item Element Properties.
+
+        #region Public Methods
+
+        /// <summary>
+        /// Gives the member of ReportTypeEnum with that value, or UndefinedType when there is none.
+        /// </summary>
+        public static ReportTypeEnum ReportTypeIntToEnum(int reportType)
+        {
+            if (Enum.IsDefined(typeof(ReportTypeEnum), reportType))
+                return (ReportTypeEnum)reportType;
+            return ReportTypeEnum.UndefinedType;
+        }
+
+        public void AddReportParameterElement(ReportParameterElement reportParameterElement)
+        {
+            ReportParameterElements.Add(new ReportParameterElement(reportParameterElement));
+        }
+
+        public void AddDataFileElement(DataFileElement dataFileElement)
+        {
+            DataFileElements.Add(new DataFileElement(dataFileElement));
+        }
+
+        /// <summary>
+        /// Returns the XML representation.
+        /// </summary>
+        /// <returns></returns>
+        public XElement ToXML()
+        {
+            List<XElement> reportParameterXmlElements = new List<XElement>();
+            foreach (ReportParameterElement reportParameterElement in this.ReportParameterElements)
+            {
+                reportParameterXmlElements.Add(new XElement(reportParameterElement.ToXML()));
+            }
+
+            List<XElement> dataFileXmlElements = new List<XElement>();
+            foreach (DataFileElement dataFileElement in this.DataFileElements)
+            {
+                dataFileXmlElements.Add(new XElement(dataFileElement.ToXML()));
+            }
+
+            return new XElement("ReportListItem",
+                new XAttribute("ID", this.Identifier),
+                new XAttribute("ReportName", this.ReportName),
+                new XAttribute("ReportType", this.ReportType),
+                new XElement("ReportParameters", reportParameterXmlElements.ToArray()),
+                new XElement("DataFiles", dataFileXmlElements.ToArray()));
+        }
+
+        /// <summary>
+        /// Returns the string representation.
+        /// </summary>
+        /// <returns></returns>
+        public override string ToString()
+        {
+            return this.ToXML().ToString();
+        }
+
+        #endregion // Public Methods.
+    }
+
     internal class InternalReportList
     {
         private List<InternalApplication> _reportApps;
@@ -741,6 +904,511 @@ namespace Sage.MINOVIO.ReportAccessor
             base.AddTable("APM", (descMode == Sage.Data.DescriptionModeEnum.Code) ? "RECORD_2" : "DISTRIBUTION");
         }
         #endregion
+    }
+
+    internal class BLTableListForJobFilter : TableListForFilter
+    {
+        #region Public Constructors public Constructors
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public BLTableListForJobFilter(Sage.Data.DescriptionModeEnum descMode)
+            : base()
+        {
+            base.AddTable("BLM", (descMode == Sage.Data.DescriptionModeEnum.Code) ? "RECORD_1" : "DRAW");
+            base.AddTable("BLT", (descMode == Sage.Data.DescriptionModeEnum.Code) ? "RECORD_1" : "TRANSACTION");
+        }
+        #endregion
+    }
+
+    internal class CMTableListForJobFilter : TableListForFilter
+    {
+        #region Public Constructors public Constructors
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public CMTableListForJobFilter()
+            : base()
+        {
+            //No filters available for CM
+        }
+        #endregion
+    }
+
+    internal class CNTableListForJobFilter : TableListForFilter
+    {
+        #region Public Constructors public Constructors
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public CNTableListForJobFilter(Sage.Data.DescriptionModeEnum descMode)
+            : base()
+        {
+            base.AddTable("CNM", (descMode == Sage.Data.DescriptionModeEnum.Code) ? "RECORD_1" : "CONTRACT");
+        }
+        #endregion
+    }
+
+    internal class EQTableListForJobFilter : TableListForFilter
+    {
+        #region Public Constructors public Constructors
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public EQTableListForJobFilter(Sage.Data.DescriptionModeEnum descMode)
+            : base()
+        {
+            base.AddTable("EQT", (descMode == Sage.Data.DescriptionModeEnum.Code) ? "RECORD_1" : "TRANSACTION");
+        }
+        #endregion
+    }
+
+    internal class GLTableListForJobFilter : TableListForFilter
+    {
+        #region Public Constructors public Constructors
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public GLTableListForJobFilter(Sage.Data.DescriptionModeEnum descMode)
+            : base()
+        {
+            base.AddTable("GLT", (descMode == Sage.Data.DescriptionModeEnum.Code) ? "RECORD_1" : "TRANSACTION");
+        }
+        #endregion
+    }
+
+    internal class IATableListForJobFilter : TableListForFilter
+    {
+        #region Public Constructors public Constructors
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public IATableListForJobFilter(Sage.Data.DescriptionModeEnum descMode)
+            : base()
+        {
+            base.AddTable("IAT", (descMode == Sage.Data.DescriptionModeEnum.Code) ? "RECORD_1" : "TRANSACTION");
+        }
+        #endregion
+    }
+
+    internal class JCTableListForJobFilter : TableListForFilter
+    {
+        #region Public Constructors public Constructors
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public JCTableListForJobFilter(Sage.Data.DescriptionModeEnum descMode)
+            : base()
+        {
+            base.AddTable("JCM", (descMode == Sage.Data.DescriptionModeEnum.Code) ? "RECORD_1" : "JOB");
+            base.AddTable("JCM", (descMode == Sage.Data.DescriptionModeEnum.Code) ? "RECORD_2" : "EXTRA");
+            base.AddTable("JCM", (descMode == Sage.Data.DescriptionModeEnum.Code) ? "RECORD_3" : "COST_CODE");
+            base.AddTable("JCM", (descMode == Sage.Data.DescriptionModeEnum.Code) ? "RECORD_4" : "CATEGORY");
+            base.AddTable("JCT", (descMode == Sage.Data.DescriptionModeEnum.Code) ? "RECORD_1" : "TRANSACTION");
+        }
+        #endregion
+    }
+
+    internal class PJTableListForJobFilter : TableListForFilter
+    {
+        #region Public Constructors public Constructors
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public PJTableListForJobFilter(Sage.Data.DescriptionModeEnum descMode)
+            : base()
+        {
+            base.AddTable("PJM", (descMode == Sage.Data.DescriptionModeEnum.Code) ? "RECORD_1" : "PROJECT");
+        }
+        #endregion
+    }
+
+    internal class PMTableListForJobFilter : TableListForFilter
+    {
+        #region Public Constructors public Constructors
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public PMTableListForJobFilter()
+            : base()
+        {
+            //No filters available for PM
+        }
+        #endregion
+    }
+
+    internal class PRTableListForJobFilter : TableListForFilter
+    {
+        #region Public Constructors public Constructors
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public PRTableListForJobFilter(Sage.Data.DescriptionModeEnum descMode)
+            : base()
+        {
+            base.AddTable("PRT", (descMode == Sage.Data.DescriptionModeEnum.Code) ? "RECORD_1" : "TIME");
+        }
+        #endregion
+    }
+
+    internal class RTTableListForJobFilter : TableListForFilter
+    {
+        #region Public Constructors public Constructors
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public RTTableListForJobFilter()
+            : base()
+        {
+            //No filters available for RT
+        }
+        #endregion
+    }
+
+    internal class TCTableListForJobFilter : TableListForFilter
+    {
+        #region Public Constructors public Constructors
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public TCTableListForJobFilter(Sage.Data.DescriptionModeEnum descMode)
+            : base()
+        {
+            base.AddTable("TCT", (descMode == Sage.Data.DescriptionModeEnum.Code) ? "RECORD_1" : "TIME_ENTRY");
+        }
+        #endregion
+    }
+
+    internal class TXTableListForJobFilter : TableListForFilter
+    {
+        #region Public Constructors public Constructors
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public TXTableListForJobFilter()
+            : base()
+        {
+            //No filters available for TX
+        }
+        #endregion
+    }
+
+    internal class APTableListForVendorFilter : TableListForFilter
+    {
+        #region Public Constructors public Constructors
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public APTableListForVendorFilter(Sage.Data.DescriptionModeEnum descMode)
+            : base()
+        {
+            base.AddTable("APM", (descMode == Sage.Data.DescriptionModeEnum.Code) ? "RECORD_1" : "VENDOR");
+            base.AddTable("API", (descMode == Sage.Data.DescriptionModeEnum.Code) ? "RECORD_1" : "INVOICE");
+            base.AddTable("APL", (descMode == Sage.Data.DescriptionModeEnum.Code) ? "RECORD_1" : "LIEN_WAIVER");
+        }
+        #endregion
+    }
+
+    internal class ARTableListForVendorFilter : TableListForFilter
+    {
+        #region Public Constructors public Constructors
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public ARTableListForVendorFilter()
+            : base()
+        {
+            //No filters available for AR
+        }
+        #endregion
+    }
+
+    internal class ABTableListForVendorFilter : TableListForFilter
+    {
+        #region Public Constructors public Constructors
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public ABTableListForVendorFilter()
+            : base()
+        {
+            //No filters available for AB
+        }
+        #endregion
+    }
+
+    internal class BLTableListForVendorFilter : TableListForFilter
+    {
+        #region Public Constructors public Constructors
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public BLTableListForVendorFilter(Sage.Data.DescriptionModeEnum descMode)
+            : base()
+        {
+            base.AddTable("BLT", (descMode == Sage.Data.DescriptionModeEnum.Code) ? "RECORD_1" : "TRANSACTION");
+        }
+        #endregion
+    }
+
+    internal class CMTableListForVendorFilter : TableListForFilter
+    {
+        #region Public Constructors public Constructors
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public CMTableListForVendorFilter()
+            : base()
+        {
+            //No filters available for CM
+        }
+        #endregion
+    }
+
+    internal class CNTableListForVendorFilter : TableListForFilter
+    {
+        #region Public Constructors public Constructors
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public CNTableListForVendorFilter()
+            : base()
+        {
+            //No filters available for CN
+        }
+        #endregion
+    }
+
+    internal class EQTableListForVendorFilter : TableListForFilter
+    {
+        #region Public Constructors public Constructors
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public EQTableListForVendorFilter(Sage.Data.DescriptionModeEnum descMode)
+            : base()
+        {
+            base.AddTable("EQT", (descMode == Sage.Data.DescriptionModeEnum.Code) ? "RECORD_1" : "TRANSACTION");
+        }
+        #endregion
+    }
+
+    internal class GLTableListForVendorFilter : TableListForFilter
+    {
+        #region Public Constructors public Constructors
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public GLTableListForVendorFilter(Sage.Data.DescriptionModeEnum descMode)
+            : base()
+        {
+            base.AddTable("GLT", (descMode == Sage.Data.DescriptionModeEnum.Code) ? "RECORD_1" : "TRANSACTION");
+        }
+        #endregion
+    }
+
+    internal class IATableListForVendorFilter : TableListForFilter
+    {
+        #region Public Constructors public Constructors
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public IATableListForVendorFilter(Sage.Data.DescriptionModeEnum descMode)
+            : base()
+        {
+            base.AddTable("IAT", (descMode == Sage.Data.DescriptionModeEnum.Code) ? "RECORD_1" : "TRANSACTION");
+        }
+        #endregion
+    }
+
+    internal class JCTableListForVendorFilter : TableListForFilter
+    {
+        #region Public Constructors public Constructors
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public JCTableListForVendorFilter(Sage.Data.DescriptionModeEnum descMode)
+            : base()
+        {
+            base.AddTable("JCM", (descMode == Sage.Data.DescriptionModeEnum.Code) ? "RECORD_5" : "COMMITMENT");
+            base.AddTable("JCT", (descMode == Sage.Data.DescriptionModeEnum.Code) ? "RECORD_1" : "TRANSACTION");
+        }
+        #endregion
+    }
+
+    internal class PJTableListForVendorFilter : TableListForFilter
+    {
+        #region Public Constructors public Constructors
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public PJTableListForVendorFilter(Sage.Data.DescriptionModeEnum descMode)
+            : base()
+        {
+            base.AddTable("PJM", (descMode == Sage.Data.DescriptionModeEnum.Code) ? "RECORD_2" : "SUBCONTRACT");
+        }
+        #endregion
+    }
+
+    internal class PMTableListForVendorFilter : TableListForFilter
+    {
+        #region Public Constructors public Constructors
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public PMTableListForVendorFilter(Sage.Data.DescriptionModeEnum descMode)
+            : base()
+        {
+            base.AddTable("PMM", (descMode == Sage.Data.DescriptionModeEnum.Code) ? "RECORD_1" : "SUBMITTAL");
+        }
+        #endregion
+    }
+
+    internal class PRTableListForVendorFilter : TableListForFilter
+    {
+        #region Public Constructors public Constructors
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public PRTableListForVendorFilter()
+            : base()
+        {
+            //No filters available for PR
+        }
+        #endregion
+    }
+
+    internal class RTTableListForVendorFilter : TableListForFilter
+    {
+        #region Public Constructors public Constructors
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public RTTableListForVendorFilter()
+            : base()
+        {
+            //No filters available for RT
+        }
+        #endregion
+    }
+
+    internal class TCTableListForVendorFilter : TableListForFilter
+    {
+        #region Public Constructors public Constructors
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public TCTableListForVendorFilter()
+            : base()
+        {
+            //No filters available for TC
+        }
+        #endregion
+    }
+
+    internal class TXTableListForVendorFilter : TableListForFilter
+    {
+        #region Public Constructors public Constructors
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public TXTableListForVendorFilter()
+            : base()
+        {
+            //No filters available for TX
+        }
+        #endregion
+    }
+
+    /// <summary>
+    /// Maps each table, as file type and record type joined with an underscore, to the field that
+    /// a filter on it uses.
+    /// </summary>
+    internal abstract class FieldListForFilter
+    {
+        protected Dictionary<string, string> fieldList = new Dictionary<string, string>();
+
+        public Dictionary<string, string> FieldList
+        {
+            get
+            {
+                return this.fieldList;
+            }
+        }
+
+        protected void AddTables(TableListForFilter tableList, string field)
+        {
+            foreach (var table in tableList.TableList)
+            {
+                this.fieldList[table.Key + "_" + table.Value] = field;
+            }
+        }
+    }
+
+    internal class FieldListForJobFilter : FieldListForFilter
+    {
+        /// <summary>
+        /// Maps every table of the applications' job lists to the job field.
+        /// </summary>
+        public FieldListForJobFilter(Sage.Data.DescriptionModeEnum descMode)
+            : base()
+        {
+            foreach (var tableList in new TableListForFilter[]
+            {
+                new APTableListForJobFilter(descMode),
+                new ARTableListForJobFilter(descMode),
+                new ABTableListForJobFilter(),
+                new BLTableListForJobFilter(descMode),
+                new CMTableListForJobFilter(),
+                new CNTableListForJobFilter(descMode),
+                new EQTableListForJobFilter(descMode),
+                new GLTableListForJobFilter(descMode),
+                new IATableListForJobFilter(descMode),
+                new JCTableListForJobFilter(descMode),
+                new PJTableListForJobFilter(descMode),
+                new PMTableListForJobFilter(),
+                new PRTableListForJobFilter(descMode),
+                new RTTableListForJobFilter(),
+                new TCTableListForJobFilter(descMode),
+                new TXTableListForJobFilter()
+            })
+            {
+                base.AddTables(tableList, Utility.JobString);
+            }
+        }
+    }
+
+    internal class FieldListForVendorFilter : FieldListForFilter
+    {
+        /// <summary>
+        /// Maps every table of the applications' vendor lists to the vendor field.
+        /// </summary>
+        public FieldListForVendorFilter(Sage.Data.DescriptionModeEnum descMode)
+            : base()
+        {
+            foreach (var tableList in new TableListForFilter[]
+            {
+                new APTableListForVendorFilter(descMode),
+                new ARTableListForVendorFilter(),
+                new ABTableListForVendorFilter(),
+                new BLTableListForVendorFilter(descMode),
+                new CMTableListForVendorFilter(),
+                new CNTableListForVendorFilter(),
+                new EQTableListForVendorFilter(descMode),
+                new GLTableListForVendorFilter(descMode),
+                new IATableListForVendorFilter(descMode),
+                new JCTableListForVendorFilter(descMode),
+                new PJTableListForVendorFilter(descMode),
+                new PMTableListForVendorFilter(descMode),
+                new PRTableListForVendorFilter(),
+                new RTTableListForVendorFilter(),
+                new TCTableListForVendorFilter(),
+                new TXTableListForVendorFilter()
+            })
+            {
+                base.AddTables(tableList, Utility.VendorString);
+            }
+        }
     }
 
 }
