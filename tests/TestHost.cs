@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Security;
+using Sage.AOF;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -33,12 +34,13 @@ namespace ReportAccessor.Tests
 
         /// <summary>
         /// Lays the sample install out anew, after the finalizers of earlier connections have run
-        /// (a failed one closes the native data folder when it is finalized).
+        /// (a failed one closes the native data folder when it is finalized), with no session.
         /// </summary>
         public static void Reset()
         {
             GC.Collect();
             GC.WaitForPendingFinalizers();
+            new WorkingSet().RemoveValue(Constants.Session, WorkingSetScope.ThreadGroup);
             if (Directory.Exists(Root))
             {
                 Directory.Delete(Root, true);
