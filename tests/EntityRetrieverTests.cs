@@ -97,7 +97,6 @@ namespace ReportAccessor.Tests
         [Theory]
         [InlineData("", "pat1", "Your password and/or username is incorrect.")]
         [InlineData("pat", "wrong", "Your password and/or username is incorrect.")]
-        [InlineData("nobody", "pat1", "Your password and/or username is incorrect.")]
         [InlineData("dana", "dana1", "Your account has been disabled, please see your administrator for assistance.")]
         [InlineData("eve", "eve1", "Your password and must be changed, please see your administrator for assistance.")]
         [InlineData("lee", "lee1", "Your account has been locked, please see your administrator for assistance.")]

@@ -28,9 +28,9 @@ namespace ReportAccessor.Tests
         [Fact]
         public void ReportsAreLabelledAndFoundByTheirType()
         {
-            Assert.Equal(new[] { "Job Summary:Crystal", "Cost Detail:Timberline", "Legacy Export:Unknown" },
+            Assert.Equal(new[] { "Job Summary:Crystal", "Cost Detail:Timberline", "Legacy Export:Unknown", "Job Labels:Special" },
                 Utility.GetReportBasicInfosForApp("JC").Select(report => report.Title + ":" + report.TypeDesc));
-            Assert.Equal(new[] { "Vendor List:Special", "Open Invoices:Crystal" },
+            Assert.Equal(new[] { "Vendor List:Special", "Open Invoices:Crystal", "Check Register:Timberline" },
                 Utility.GetReportBasicInfosForApp("AP").Select(report => report.Title + ":" + report.TypeDesc));
             Assert.Equal(ReportTypeEnum.Crystal, Utility.GetReportType("JC", "job SUMMARY"));
             Assert.Equal(ReportTypeEnum.UndefinedType, Utility.GetReportType("JC", "Legacy Export"));

@@ -180,6 +180,7 @@ namespace Sage.Data.CRE
     public class DataFolder
     {
         private CRESession _session;
+        private IConnectionInfo _previousConnection;
 
         public DataFolder(string path, CursorMode mode, string userName, string password)
         {
@@ -188,12 +189,13 @@ namespace Sage.Data.CRE
                 throw new DirectoryNotFoundException("The data folder " + path + " does not exist.");
             }
             _session = CRESessionFactory.GetCRESession();
+            _previousConnection = _session.CompanyDataFolderConnection;
             _session.CompanyDataFolderConnection = new ConnectionInfo(path);
         }
 
         public void Close()
         {
-            _session.CompanyDataFolderConnection = null;
+            _session.CompanyDataFolderConnection = _previousConnection;
         }
     }
 
