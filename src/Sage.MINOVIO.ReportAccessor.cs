@@ -269,10 +269,6 @@ namespace Sage.MINOVIO.ReportAccessor
         {
         }
 
-        public ReportListItemElement()
-        {
-        }
-
         #endregion // Report List Item Element Properties.
 
         #region Public Methods

@@ -82,8 +82,7 @@ namespace Sage.Data.AOF
 {
     public enum CursorMode
     {
-        ReadOnly,
-        ReadWrite
+        ReadOnly
     }
 
     public interface IDbCommands

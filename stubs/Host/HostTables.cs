@@ -95,7 +95,7 @@ namespace Sage.Configuration
         /// </summary>
         public static DataRow FindUser(string userName)
         {
-            if (string.IsNullOrEmpty(userName) || !File.Exists(SharedFile("Users.tsv")))
+            if (string.IsNullOrEmpty(userName) || !Sage.GoldInterop.tsxCore.IsSecurityEnabled())
             {
                 return null;
             }
@@ -107,6 +107,15 @@ namespace Sage.Configuration
                 }
             }
             return null;
+        }
+
+        /// <summary>
+        /// True when the user is active and the password is theirs.
+        /// </summary>
+        public static bool CanLogIn(string userName, string password)
+        {
+            DataRow user = FindUser(userName);
+            return user != null && user["Status"].ToString() == "Active" && user["Password"].ToString() == password;
         }
 
         /// <summary>

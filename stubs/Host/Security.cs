@@ -75,7 +75,7 @@ namespace Sage.Business.Security
                     _lastError = UserError.AccountLocked;
                     break;
                 default:
-                    bool valid = status == "Active" && user["Password"].ToString() == ToPlainText(ClearTextPassword);
+                    bool valid = HostTables.CanLogIn(UserIdentifier, ToPlainText(ClearTextPassword));
                     _lastError = valid ? UserError.None : UserError.InvalidCredentials;
                     break;
             }

@@ -84,8 +84,7 @@ namespace Sage.GoldInterop
         /// </summary>
         public static int InitializeSkyfire(string dataFolder, string userName, string password)
         {
-            DataRow user = HostTables.FindUser(userName);
-            if (user == null || user["Status"].ToString() != "Active" || user["Password"].ToString() != password)
+            if (!HostTables.CanLogIn(userName, password))
             {
                 return 1;
             }
