@@ -32,8 +32,8 @@ namespace Sage.MINOVIO.ReportAccessor
         public GetJobsResponse GetJobs(string username, SecureString password, string dataFolderPath, string hashValue)
         {
             AppDomain currentDomain = AppDomain.CurrentDomain;
-            // A new handler is added on every call, so repeated calls stack up duplicate
-            // subscriptions.
+            // The handler is removed before it is added, so repeated calls keep one subscription.
+            currentDomain.AssemblyResolve -= new ResolveEventHandler(AssemblyResolveHandler);
             currentDomain.AssemblyResolve += new ResolveEventHandler(AssemblyResolveHandler);
 
             Job[] jobs = null;
@@ -107,6 +107,7 @@ namespace Sage.MINOVIO.ReportAccessor
         public GetVendorsResponse GetVendors(string username, SecureString password, string dataFolderPath, string hashValue)
         {
             AppDomain currentDomain = AppDomain.CurrentDomain;
+            currentDomain.AssemblyResolve -= new ResolveEventHandler(AssemblyResolveHandler);
             currentDomain.AssemblyResolve += new ResolveEventHandler(AssemblyResolveHandler);
 
             List<ErrorInformation> errors = new List<ErrorInformation>();
@@ -160,6 +161,7 @@ namespace Sage.MINOVIO.ReportAccessor
         public GetContactsResponse GetContacts(string username, SecureString password, string dataFolderPath, string hashValue)
         {
             AppDomain currentDomain = AppDomain.CurrentDomain;
+            currentDomain.AssemblyResolve -= new ResolveEventHandler(AssemblyResolveHandler);
             currentDomain.AssemblyResolve += new ResolveEventHandler(AssemblyResolveHandler);
 
             List<ErrorInformation> errors = new List<ErrorInformation>();
@@ -215,19 +217,21 @@ namespace Sage.MINOVIO.ReportAccessor
 
         /// <summary>
         /// Loads the requested assembly by its simple name, the text before the first comma, as
-        /// &lt;sharedPath&gt;\&lt;name&gt;.dll. Any failure is wrapped in EntryRetrieverException.
-        /// Satellite resource assemblies are left unresolved, so the resource manager falls back to
-        /// the neutral resources; otherwise reading the error text would call this handler again.
+        /// &lt;sharedPath&gt;\&lt;name&gt;.dll. An assembly that is not in that folder, such as a
+        /// satellite resource assembly, is left unresolved (null) so the runtime's own fallback goes
+        /// on. Any other failure is wrapped in EntryRetrieverException.
         /// </summary>
         private static Assembly AssemblyResolveHandler(Object sender, ResolveEventArgs e)
         {
             Assembly returnAssembly = null;
-            if (new AssemblyName(e.Name).Name.EndsWith(".resources"))
-                return null;
             try
             {
                 string[] fullAssemblyInfo = e.Name.Split(',');
                 returnAssembly = Assembly.LoadFrom(sharedPath + @"\" + fullAssemblyInfo[0] + ".dll");
+            }
+            catch (FileNotFoundException)
+            {
+                return null;
             }
             catch (Exception ex)
             {

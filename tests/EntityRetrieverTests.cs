@@ -52,6 +52,14 @@ namespace ReportAccessor.Tests
         }
 
         [Fact]
+        public void AnAssemblyMissingFromTheSharedFolderStaysUnresolved()
+        {
+            Get("jobs");
+
+            Assert.Null(System.Type.GetType("Missing.Type, Missing.Assembly"));
+        }
+
+        [Fact]
         public void GetVendorsReturnsTheVendorsOfTheDataFolder()
         {
             var response = retrieval.GetVendors("pat", TestHost.Password("pat1"), TestHost.DataFolder, null);
