@@ -79,63 +79,68 @@ namespace Sage.MINOVIO.ReportAccessor
             WorkingSet workingSet = null;
             try
             {
-                workingSet = new WorkingSet();
-                table = accessor.GetDataTable(commander.Command("spABAllPersonsSummary"), workingSet);
-            }
-            catch(System.Exception exception)
-            {   
-                LogExceptionAndThrow(exception, "retrieving person contacts");
-            }
-
-            // A null table or null Rows gives an empty list rather than an error.
-            if (table != null && table.Rows != null)
-            {
-                string pctid = string.Empty;
                 try
                 {
-                    foreach (DataRow dataRow in table.Rows)
-                    {
-                        // The id is reset before each row is read so that an error on a later row
-                        // never reports the id of the row before it.
-                        pctid = string.Empty;
-                        pctid = dataRow["PCTID"].ToString();
-                        InternalContact contact = new InternalContact
-                        {
-                            UniqueIdentifier = pctid,
-                            ParentCompany = dataRow["PCCTID"].ToString(),
-                            Name = dataRow["PNAME"].ToString(),
-                            Description = dataRow["PJOBTTL"].ToString(),
-                            Status = GetStatusValue(dataRow["PINACTV"].ToString()),
-                            Phone = dataRow["PBUSPH"].ToString(),
-                            Extension = dataRow["PBUSEXT"].ToString(),
-                            Fax = dataRow["PBUSFAX"].ToString(),
-                            Mobile = dataRow["PMOBPH"].ToString(),
-                            Pager = dataRow["PPAGER"].ToString(),
-                            Email = dataRow["PEMAIL"].ToString(),
-                            WebAddress = dataRow["PWEB"].ToString()
-                        };
-                        contacts.Add(contact.GetAsPerson());
-                    }
+                    workingSet = new WorkingSet();
+                    table = accessor.GetDataTable(commander.Command("spABAllPersonsSummary"), workingSet);
                 }
-                catch (System.Exception exception)
-                {
-                    // The failing contact's id goes into the message when it is known. For
-                    // example, an error on id "P100" gives "reading data for AB Person Contact
-                    // P100.", and an error with no id gives "reading data for AB Person Contact.".
-                    string extraInfo = ".";
-                    if (!string.IsNullOrEmpty(pctid))
-                    {
-                        extraInfo = " " + pctid + ".";
-                    }
+                catch(System.Exception exception)
+                {   
+                    LogExceptionAndThrow(exception, "retrieving person contacts");
+                }
 
-                    LogExceptionAndThrow(exception, "reading data for AB Person Contact" + extraInfo);
+                // A null table or null Rows gives an empty list rather than an error.
+                if (table != null && table.Rows != null)
+                {
+                    string pctid = string.Empty;
+                    try
+                    {
+                        foreach (DataRow dataRow in table.Rows)
+                        {
+                            // The id is reset before each row is read so that an error on a later row
+                            // never reports the id of the row before it.
+                            pctid = string.Empty;
+                            pctid = dataRow["PCTID"].ToString();
+                            InternalContact contact = new InternalContact
+                            {
+                                UniqueIdentifier = pctid,
+                                ParentCompany = dataRow["PCCTID"].ToString(),
+                                Name = dataRow["PNAME"].ToString(),
+                                Description = dataRow["PJOBTTL"].ToString(),
+                                Status = GetStatusValue(dataRow["PINACTV"].ToString()),
+                                Phone = dataRow["PBUSPH"].ToString(),
+                                Extension = dataRow["PBUSEXT"].ToString(),
+                                Fax = dataRow["PBUSFAX"].ToString(),
+                                Mobile = dataRow["PMOBPH"].ToString(),
+                                Pager = dataRow["PPAGER"].ToString(),
+                                Email = dataRow["PEMAIL"].ToString(),
+                                WebAddress = dataRow["PWEB"].ToString()
+                            };
+                            contacts.Add(contact.GetAsPerson());
+                        }
+                    }
+                    catch (System.Exception exception)
+                    {
+                        // The failing contact's id goes into the message when it is known. For
+                        // example, an error on id "P100" gives "reading data for AB Person Contact
+                        // P100.", and an error with no id gives "reading data for AB Person Contact.".
+                        string extraInfo = ".";
+                        if (!string.IsNullOrEmpty(pctid))
+                        {
+                            extraInfo = " " + pctid + ".";
+                        }
+
+                        LogExceptionAndThrow(exception, "reading data for AB Person Contact" + extraInfo);
+                    }
                 }
             }
-            // The working set is only disposed on the success path; when an exception is thrown
-            // above, this line is never reached.
-            if (workingSet != null)
+            finally
             {
-                workingSet.Dispose();
+                // Released whether the rows were read or an exception was thrown.
+                if (workingSet != null)
+                {
+                    workingSet.Dispose();
+                }
             }
             return contacts;
         }
@@ -150,101 +155,107 @@ namespace Sage.MINOVIO.ReportAccessor
             WorkingSet workingSet = null;
             try
             {
-
-                // All three queries share one working set, which is disposed once after every row
-                // has been read.
-                workingSet = new WorkingSet();
-                //  Retrieve the Company's information
-                tableCompanySummary = accessor.GetDataTable(commander.Command("spABAllCompaniesSummary"), workingSet);
-            }
-            catch (System.Exception exception)
-            {
-                LogExceptionAndThrow(exception, "retrieving company contacts");
-            }
-            try
-            {
-                tableTrades = accessor.GetDataTable(commander.Command("spGetAllTrades"), workingSet);
-            }
-            catch (System.Exception exception)
-            {
-                LogExceptionAndThrow(exception, "retrieving Trades");
-            }
-            try
-            {
-                tableAddresses = accessor.GetDataTable(commander.Command("spGetAllStreetAddresses"), workingSet);
-            }
-            catch (System.Exception exception)
-            {
-                LogExceptionAndThrow(exception, "retrieving Address information");
-            }
-
-            if (tableCompanySummary != null && tableCompanySummary.Rows != null)
-            {
-
-                string cctid = string.Empty;
                 try
                 {
-                    foreach (DataRow dataRow in tableCompanySummary.Rows)
-                    {
-                        cctid = string.Empty;
-                        cctid = dataRow["CCTID"].ToString();
-                        // find and get the trades
-                        string selectStr = "TCCTID = '" + cctid.Replace("'", "''") + "'";
-                        // A company that has no trade rows gets an empty Trades array, because
-                        // GetTrades receives an empty array here, not null.
-                        DataRow[] rowsTrade = tableTrades.Select(selectStr);
-                        InternalContact contact = new InternalContact
-                        {
-                            UniqueIdentifier = cctid,
-                            Name = dataRow["CNAME"].ToString(),
-                            Status = GetStatusValue(dataRow["CINACTV"].ToString()),
-                            BusinessType = dataRow["CTYPE"].ToString(),
-                            BusinessEnterpriseType = GetBusinessEnterpriseTypes(dataRow["CMBE"].ToString(),
-                                                                            dataRow["CWBE"].ToString(),
-                                                                            dataRow["CSBE"].ToString(),
-                                                                            dataRow["CDBE"].ToString(),
-                                                                            dataRow["CVBE"].ToString()),
-                            Trades = GetTrades(rowsTrade),
-                            Region = dataRow["CREGION"].ToString(),
-                            Location = dataRow["CLOC"].ToString(),
-                            Phone = dataRow["CPRIPHN"].ToString(),
-                            Fax = dataRow["CPRIFAX"].ToString(),
-                            Email = dataRow["CEMAIL"].ToString(),
-                            WebAddress = dataRow["CWEB"].ToString()
-                        };
-                        // now find and get the address
-                        selectStr = "ACTID = '" + cctid.Replace("'", "''") + "'";
-                        DataRow[] rowsTradeAddresses = tableAddresses.Select(selectStr);
-                        // Address fields are copied only when exactly one address row matches.
-                        // With zero matches or with duplicates, the address fields stay unset.
-                        if (rowsTradeAddresses.Length == 1)
-                        {
-                            contact.Address1 = rowsTradeAddresses[0]["AADD1"].ToString();
-                            contact.Address2 = rowsTradeAddresses[0]["AADD2"].ToString();
-                            contact.Address3 = rowsTradeAddresses[0]["AADD3"].ToString();
-                            contact.Address4 = rowsTradeAddresses[0]["AADD4"].ToString();
-                            contact.City = rowsTradeAddresses[0]["ACITY"].ToString();
-                            contact.State = rowsTradeAddresses[0]["ASTATE"].ToString();
-                            contact.PostalCode = rowsTradeAddresses[0]["APSTLCD"].ToString();
-                            contact.Country = rowsTradeAddresses[0]["ACNTRY"].ToString();
-                        }
-                        contacts.Add(contact.GetAsCompany());
-                    }
+
+                    // All three queries share one working set, which is disposed once at the end,
+                    // after every row has been read or when any step fails.
+                    workingSet = new WorkingSet();
+                    //  Retrieve the Company's information
+                    tableCompanySummary = accessor.GetDataTable(commander.Command("spABAllCompaniesSummary"), workingSet);
                 }
                 catch (System.Exception exception)
                 {
-                    string extraInfo = ".";
-                    if (!string.IsNullOrEmpty(cctid))
-                    {
-                        extraInfo = " " + cctid + ".";
-                    }
+                    LogExceptionAndThrow(exception, "retrieving company contacts");
+                }
+                try
+                {
+                    tableTrades = accessor.GetDataTable(commander.Command("spGetAllTrades"), workingSet);
+                }
+                catch (System.Exception exception)
+                {
+                    LogExceptionAndThrow(exception, "retrieving Trades");
+                }
+                try
+                {
+                    tableAddresses = accessor.GetDataTable(commander.Command("spGetAllStreetAddresses"), workingSet);
+                }
+                catch (System.Exception exception)
+                {
+                    LogExceptionAndThrow(exception, "retrieving Address information");
+                }
 
-                    LogExceptionAndThrow(exception, "reading data for AB Company Contact" + extraInfo);
+                if (tableCompanySummary != null && tableCompanySummary.Rows != null)
+                {
+
+                    string cctid = string.Empty;
+                    try
+                    {
+                        foreach (DataRow dataRow in tableCompanySummary.Rows)
+                        {
+                            cctid = string.Empty;
+                            cctid = dataRow["CCTID"].ToString();
+                            // find and get the trades
+                            string selectStr = "TCCTID = '" + cctid.Replace("'", "''") + "'";
+                            // A company that has no trade rows gets an empty Trades array, because
+                            // GetTrades receives an empty array here, not null.
+                            DataRow[] rowsTrade = tableTrades.Select(selectStr);
+                            InternalContact contact = new InternalContact
+                            {
+                                UniqueIdentifier = cctid,
+                                Name = dataRow["CNAME"].ToString(),
+                                Status = GetStatusValue(dataRow["CINACTV"].ToString()),
+                                BusinessType = dataRow["CTYPE"].ToString(),
+                                BusinessEnterpriseType = GetBusinessEnterpriseTypes(dataRow["CMBE"].ToString(),
+                                                                                dataRow["CWBE"].ToString(),
+                                                                                dataRow["CSBE"].ToString(),
+                                                                                dataRow["CDBE"].ToString(),
+                                                                                dataRow["CVBE"].ToString()),
+                                Trades = GetTrades(rowsTrade),
+                                Region = dataRow["CREGION"].ToString(),
+                                Location = dataRow["CLOC"].ToString(),
+                                Phone = dataRow["CPRIPHN"].ToString(),
+                                Fax = dataRow["CPRIFAX"].ToString(),
+                                Email = dataRow["CEMAIL"].ToString(),
+                                WebAddress = dataRow["CWEB"].ToString()
+                            };
+                            // now find and get the address
+                            selectStr = "ACTID = '" + cctid.Replace("'", "''") + "'";
+                            DataRow[] rowsTradeAddresses = tableAddresses.Select(selectStr);
+                            // Address fields are copied only when exactly one address row matches.
+                            // With zero matches or with duplicates, the address fields stay unset.
+                            if (rowsTradeAddresses.Length == 1)
+                            {
+                                contact.Address1 = rowsTradeAddresses[0]["AADD1"].ToString();
+                                contact.Address2 = rowsTradeAddresses[0]["AADD2"].ToString();
+                                contact.Address3 = rowsTradeAddresses[0]["AADD3"].ToString();
+                                contact.Address4 = rowsTradeAddresses[0]["AADD4"].ToString();
+                                contact.City = rowsTradeAddresses[0]["ACITY"].ToString();
+                                contact.State = rowsTradeAddresses[0]["ASTATE"].ToString();
+                                contact.PostalCode = rowsTradeAddresses[0]["APSTLCD"].ToString();
+                                contact.Country = rowsTradeAddresses[0]["ACNTRY"].ToString();
+                            }
+                            contacts.Add(contact.GetAsCompany());
+                        }
+                    }
+                    catch (System.Exception exception)
+                    {
+                        string extraInfo = ".";
+                        if (!string.IsNullOrEmpty(cctid))
+                        {
+                            extraInfo = " " + cctid + ".";
+                        }
+
+                        LogExceptionAndThrow(exception, "reading data for AB Company Contact" + extraInfo);
+                    }
                 }
             }
-            if (workingSet != null)
+            finally
             {
-                workingSet.Dispose();
+                if (workingSet != null)
+                {
+                    workingSet.Dispose();
+                }
             }
             return contacts;
 

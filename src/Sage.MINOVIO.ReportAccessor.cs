@@ -587,10 +587,15 @@ namespace Sage.MINOVIO.ReportAccessor
             //create a new working set
             WorkingSet ws = new WorkingSet();
 
-            //assign the table to the return object
-            aJobTable = accessor.GetDataTable(commandProvider.Command("spJCAllJobsSummary"), ws);
-
-            ws.Dispose();
+            try
+            {
+                //assign the table to the return object
+                aJobTable = accessor.GetDataTable(commandProvider.Command("spJCAllJobsSummary"), ws);
+            }
+            finally
+            {
+                ws.Dispose();
+            }
 
             return aJobTable;
         }

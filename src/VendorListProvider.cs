@@ -125,8 +125,8 @@ namespace Sage.MINOVIO.ReportAccessor
         }
 
         /// <summary>
-        /// Returns null unless AP is installed. The working set is disposed only when GetDataTable
-        /// returns normally.
+        /// Returns null unless AP is installed. The working set is disposed whether or not
+        /// GetDataTable returns normally.
         /// </summary>
         private static DataTable GetVendorsDataTable()
         {
@@ -141,8 +141,14 @@ namespace Sage.MINOVIO.ReportAccessor
                 // Intialize our CommandProvider  
                 var cp = new Sage.MINOVIO.ReportAccessor.Data.APCommandProvider();
                 var workingSet = new WorkingSet();
-                vendorDetails = da.GetDataTable(cp.Command("spAPAllVendorsSummary"), workingSet);
-                workingSet.Dispose();
+                try
+                {
+                    vendorDetails = da.GetDataTable(cp.Command("spAPAllVendorsSummary"), workingSet);
+                }
+                finally
+                {
+                    workingSet.Dispose();
+                }
             }
 
             return vendorDetails;
