@@ -27,7 +27,8 @@ namespace Sage.MINOVIO.ReportAccessor
         /// </summary>
         private bool _alreadyDisposed;
         /// <summary>
-        /// Owned by this object: it is created in LoadReport and disposed in UnloadReport.
+        /// Owned by this object: it is created in LoadReport and disposed in UnloadReport or when
+        /// LoadReport replaces it.
         /// </summary>
         private Sage.Business.Reporting.Report _report = null;
         /// <summary>
@@ -133,11 +134,15 @@ namespace Sage.MINOVIO.ReportAccessor
         #region Public Methods
 
         /// <summary>
-        /// Creates a new Report and loads it from the stored path. Only a successful load refreshes
-        /// the cached description mode and table names.
+        /// Disposes any earlier Report, creates a new one and loads it from the stored path. Only a
+        /// successful load refreshes the cached description mode and table names.
         /// </summary>
         public void LoadReport()
         {
+            if (_report != null)
+            {
+                _report.Dispose();
+            }
             _report = new Report();
             _reportLoaded = _report.Load(_reportPath);
 
@@ -161,12 +166,12 @@ namespace Sage.MINOVIO.ReportAccessor
         }
 
         /// <summary>
-        /// Does nothing unless a report is loaded. Otherwise it disposes the report and resets the
-        /// path, mode and table names to their empty defaults.
+        /// Does nothing unless a report object exists, loaded or not. Otherwise it disposes the
+        /// report and resets the path, mode and table names to their empty defaults.
         /// </summary>
         public void UnloadReport()
         {
-            if (_reportLoaded && _report != null)
+            if (_report != null)
             {
                 _report.Dispose();
                 _report = null;
