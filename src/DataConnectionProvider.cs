@@ -124,7 +124,7 @@ namespace Sage.MINOVIO.ReportAccessor
         /// </summary>
         private void EstablishCoreConnection()
         {
-            bool isLogineValid = false;
+            bool isLoginValid = false;
 
             //Establish a core connection to the database that the user and password provides have access to.
             var session = CRESessionFactory.GetCRESession();
@@ -149,18 +149,18 @@ namespace Sage.MINOVIO.ReportAccessor
                     // A successful login is followed by a logout. The credentials count as valid
                     // only if both calls return true, and any exception from the native calls
                     // counts as invalid.
-                    isLogineValid = LoginOperator(session.UserName, session.Password);
-                    if (isLogineValid)
+                    isLoginValid = LoginOperator(session.UserName, session.Password);
+                    if (isLoginValid)
                     {
-                        isLogineValid = LogoutOperator();
+                        isLoginValid = LogoutOperator();
                     }
                 }
                 catch (Exception)
                 {
-                    isLogineValid = false;
+                    isLoginValid = false;
                 }
 
-                if (!isLogineValid)
+                if (!isLoginValid)
                 {
                     // Reached only after the native check has failed; the user service is asked
                     // why, so the error message can say so.

@@ -47,10 +47,10 @@ namespace Sage.MINOVIO.ReportAccessor
         /// Given a particular File Extension, return the location of the file
         /// </summary>
         /// <param name="fileExtension">File Extension, such as DAT, JCD, or BK5</param>
-        /// <param name="fileNames">Location of the files</param>
+        /// <param name="fileLocation">Location of the files</param>
         [return: MarshalAs(UnmanagedType.I1)]
         [DllImport(tsReportMenuAccessorDllName, CharSet = CharSet.Ansi)]
-        private static extern void GetFileLocationForFileExtension(string fileExtension, out IntPtr fileNames);
+        private static extern void GetFileLocationForFileExtension(string fileExtension, out IntPtr fileLocation);
 
         /// <summary>
         /// Returns through fileDescriptor a type description for the extension, or IntPtr.Zero when
@@ -209,15 +209,15 @@ namespace Sage.MINOVIO.ReportAccessor
         {
             // Returns an empty string when the native call gives no location.
             string fileLocation = string.Empty;
-            IntPtr fileNames = IntPtr.Zero;
+            IntPtr fileLoc = IntPtr.Zero;
 
-            GetFileLocationForFileExtension(fileExtension, out fileNames);
+            GetFileLocationForFileExtension(fileExtension, out fileLoc);
 
-            // If successful, fileNames will not be IntPtr.Zero
-            if (fileNames != IntPtr.Zero)
+            // If successful, fileLoc will not be IntPtr.Zero
+            if (fileLoc != IntPtr.Zero)
             {
-                fileLocation = Marshal.PtrToStringAnsi(fileNames);
-                FreeTChar(out fileNames);
+                fileLocation = Marshal.PtrToStringAnsi(fileLoc);
+                FreeTChar(out fileLoc);
             }
 
             return fileLocation;
@@ -234,7 +234,7 @@ namespace Sage.MINOVIO.ReportAccessor
 
             GetFileDescriptorForFileExtension(fileExtension, out fileDesc);
 
-            // If successful, fileDescriptor will not be IntPtr.Zero
+            // If successful, fileDesc will not be IntPtr.Zero
             if (fileDesc != IntPtr.Zero)
             {
                 fileDescriptor = Marshal.PtrToStringAnsi(fileDesc);

@@ -497,25 +497,25 @@ namespace Sage.MINOVIO.ReportAccessor
                 aEntry.LogType = LogType.Error;
                 aEntry.Severity = LogSeverity.Error;
                 aEntry.Task = formattingService.ReplaceDescriptions(string.Format(StringResource.GetJobRecords));
-                string aPE = formattingService.ReplaceDescriptions(string.Format(StringResource.ErrorRetrievingJobs));
-                aEntry.Message = aPE;
+                string aMessage = formattingService.ReplaceDescriptions(string.Format(StringResource.ErrorRetrievingJobs));
+                aEntry.Message = aMessage;
                 aEntry.Details = ex.ToString();
                 aEntry.Create();
 
                 if (ex.Message.Equals("File in use"))
                 {
-                    aPE = string.Format(StringResource.ErrorJCMInUse);
+                    aMessage = string.Format(StringResource.ErrorJCMInUse);
                 }
                 else if (ex.Message.Equals("Corrupt data"))
                 {
-                    aPE = string.Format(StringResource.ErrorJCMCorrupt);
+                    aMessage = string.Format(StringResource.ErrorJCMCorrupt);
                 }
                 else if (ex.Message.Contains("The table") && ex.Message.Contains("is not available in this Sage CRE data provider connection"))
                 {
-                    aPE = string.Format(StringResource.ErrorJCMNotFound);
+                    aMessage = string.Format(StringResource.ErrorJCMNotFound);
                 }
 
-                throw new JobListProviderException(aPE, ex);
+                throw new JobListProviderException(aMessage, ex);
             }
 
             if ((dtJobs != null) && (dtJobs.Rows != null))
@@ -558,16 +558,16 @@ namespace Sage.MINOVIO.ReportAccessor
                     aEntry.Severity = LogSeverity.Error;
                     aEntry.Task = formattingService.ReplaceDescriptions(string.Format(StringResource.GetJobRecords));
 
-                    string aPE = formattingService.ReplaceDescriptions(string.Format(StringResource.ErrorReadingJobData));
+                    string aMessage = formattingService.ReplaceDescriptions(string.Format(StringResource.ErrorReadingJobData));
 
                     if (!string.IsNullOrEmpty(aJobLocator))
-                        aPE += aJobLocator;
+                        aMessage += aJobLocator;
 
-                    aEntry.Message = aPE;
+                    aEntry.Message = aMessage;
                     aEntry.Details = ex.ToString();
                     aEntry.Create();
 
-                    throw new JobListProviderException(aPE, ex);
+                    throw new JobListProviderException(aMessage, ex);
                 }
             }
 
