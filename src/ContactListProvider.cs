@@ -54,7 +54,7 @@ namespace Sage.MINOVIO.ReportAccessor
             ABCommandProvider dbCommands = null;
             try
             {
-                accessor = new Sage.Data.AOF.DataAccessor((IConnectionInfo)CRESessionFactory.GetCRESession().CompanyDataFolderConnection);
+                accessor = new Sage.Data.AOF.DataAccessor(CRESessionFactory.GetCRESession().CompanyDataFolderConnection);
                 dbCommands = new ABCommandProvider();
             }
             catch (System.Exception exception)

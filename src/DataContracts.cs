@@ -169,8 +169,6 @@ namespace Sage.MINOVIO.ReportAccessor
         /// </summary>
         public System.Xml.Linq.XElement ToXML()
         {
-            System.Xml.Linq.XElement rtnValue;
-
             List<System.Xml.Linq.XElement> fileNames = new List<System.Xml.Linq.XElement>();
 
             foreach (FileNameElement fileName in this.FileNameElements)
@@ -180,15 +178,13 @@ namespace Sage.MINOVIO.ReportAccessor
                 fileNames.Add(new System.Xml.Linq.XElement(fileName.ToXML()));
             }
 
-            rtnValue = new System.Xml.Linq.XElement("FileType", new System.Xml.Linq.XAttribute("TypeDescriptor", this.TypeDescriptor),
+            return new System.Xml.Linq.XElement("FileType", new System.Xml.Linq.XAttribute("TypeDescriptor", this.TypeDescriptor),
                 new System.Xml.Linq.XAttribute("FileExtension", this.FileExtension),
                 new System.Xml.Linq.XAttribute("MinSelected", this.MinSelected),
                 new System.Xml.Linq.XAttribute("MaxSelected", this.MaxSelected),
                 new System.Xml.Linq.XAttribute("Location", this.FileLocation),
                 new System.Xml.Linq.XElement("FileNames", fileNames.ToArray())
                 );
-
-            return rtnValue;
         }
 
         public override string ToString()
@@ -408,8 +404,6 @@ namespace Sage.MINOVIO.ReportAccessor
 
         public System.Xml.Linq.XElement ToXML()
         {
-            System.Xml.Linq.XElement rtnValue;
-
             List<System.Xml.Linq.XElement> fileTypeElements = new List<System.Xml.Linq.XElement>();
 
             foreach (FileTypeElement fileType in this.FileTypeElements)
@@ -417,13 +411,11 @@ namespace Sage.MINOVIO.ReportAccessor
                 fileTypeElements.Add(new System.Xml.Linq.XElement(fileType.ToXML()));
             }
 
-            rtnValue = new System.Xml.Linq.XElement("DataFile", new System.Xml.Linq.XAttribute("RecordSelector", this.RecordSelector),
+            return new System.Xml.Linq.XElement("DataFile", new System.Xml.Linq.XAttribute("RecordSelector", this.RecordSelector),
                 new System.Xml.Linq.XAttribute("MinSelected", this.MinSelected),
                 new System.Xml.Linq.XAttribute("MaxSelected", this.MaxSelected),
                 new System.Xml.Linq.XElement("FileTypes", fileTypeElements.ToArray())
                 );
-
-            return rtnValue;
         }
 
         public override string ToString()

@@ -230,8 +230,6 @@ namespace Sage.MINOVIO.ReportAccessor
         /// </summary>
         public bool SupportsJobFilter()
         {
-            bool bSupport = false;
-
             if (!_reportLoaded)
             {
                 LoadReport();
@@ -239,10 +237,7 @@ namespace Sage.MINOVIO.ReportAccessor
 
             BuildTableListMap();
 
-            bSupport = SupportsFilterByApps(InternalClassificationTypeEnum.Job);
-
-
-            return bSupport;
+            return SupportsFilterByApps(InternalClassificationTypeEnum.Job);
         }
 
         /// <summary>
@@ -250,8 +245,6 @@ namespace Sage.MINOVIO.ReportAccessor
         /// </summary>
         public bool SupportsVendorFilter()
         {
-            bool bSupport = false;
-
             if (!_reportLoaded)
             {
                 LoadReport();
@@ -259,9 +252,7 @@ namespace Sage.MINOVIO.ReportAccessor
 
             BuildTableListMap();
 
-            bSupport = SupportsFilterByApps(InternalClassificationTypeEnum.Vendor);
-
-            return bSupport;
+            return SupportsFilterByApps(InternalClassificationTypeEnum.Vendor);
         }
 
         /// <summary>
@@ -416,14 +407,7 @@ namespace Sage.MINOVIO.ReportAccessor
         /// </summary>
         private bool SupportsFilterByApp(string app, InternalClassificationTypeEnum filterType)
         {
-            bool bSupport = false;
-            List<KeyValuePair<string, string>> tableList = new List<KeyValuePair<string, string>>();
-
-            tableList = GetTableList(app, filterType);
-
-            bSupport = SupportsFilter(tableList);
-
-            return bSupport;
+            return SupportsFilter(GetTableList(app, filterType));
         }
 
         /// <summary>
@@ -432,9 +416,7 @@ namespace Sage.MINOVIO.ReportAccessor
         /// </summary>
         private List<KeyValuePair<string, string>> GetTableList(string app, InternalClassificationTypeEnum filterType)
         {
-            List<KeyValuePair<string, string>> tableList = new List<KeyValuePair<string, string>>();
-
-            return (_tableListMap[app][filterType]);
+            return _tableListMap[app][filterType];
         }
 
         /// <summary>

@@ -51,7 +51,7 @@ namespace Sage.MINOVIO.ReportAccessor
         {
             get
             {
-                return (_status == ReportAccessStatusEnum.ReportAccessSuccessful) ? true : false;
+                return _status == ReportAccessStatusEnum.ReportAccessSuccessful;
             }
 
             set

@@ -113,7 +113,6 @@ namespace Sage.MINOVIO.ReportAccessor
 
             if (reports != null && reports.Count > 0)
             {
-                int i = 0;
                 foreach (IDesignInfo report in reports)
                 {
                     // Report type codes that map to none of the three named types are labelled
@@ -136,7 +135,6 @@ namespace Sage.MINOVIO.ReportAccessor
                     {
                         reportBasicInfos.Add(new ReportBasicInfo(report.Title, "Unknown"));
                     }
-                    i++;
                 }
             }
             return reportBasicInfos;
