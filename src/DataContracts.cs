@@ -15,7 +15,7 @@ namespace Sage.MINOVIO.ReportAccessor
         private string _typeDescriptor = string.Empty;
         private string _fileExtension = string.Empty;
         private ushort _minSelected = 0;
-        private ushort _maxSelected = 65535;
+        private ushort _maxSelected = ushort.MaxValue;
         private string _location = string.Empty;
         private List<FileNameElement> _fileNameElements = new List<FileNameElement>();
 
@@ -309,7 +309,7 @@ namespace Sage.MINOVIO.ReportAccessor
     {
         private string _recordSelector = string.Empty;
         private ushort _minSelected = 0;
-        private ushort _maxSelected = 65535;
+        private ushort _maxSelected = ushort.MaxValue;
         private List<FileTypeElement> _fileTypeElements = new List<FileTypeElement>();
 
         public string RecordSelector
