@@ -639,10 +639,7 @@ namespace Sage.MINOVIO.ReportAccessor
         /// <summary>
         /// Provides specific information about job list failures.
         /// </summary>
-        #region Serializable
-
         [Serializable]
-        #endregion
         public class JobListProviderException : Exception
         {
             /// <summary>
@@ -860,7 +857,7 @@ namespace Sage.MINOVIO.ReportAccessor
 
     internal class ABTableListForJobFilter : TableListForFilter
     {
-        #region Public Constructors public Constructors
+        #region Public Constructors
         /// <summary>
         /// Constructor
         /// </summary>
@@ -875,7 +872,7 @@ namespace Sage.MINOVIO.ReportAccessor
 
     internal class ARTableListForJobFilter : TableListForFilter
     {
-        #region Public Constructors public Constructors
+        #region Public Constructors
         /// <summary>
         /// Constructor
         /// </summary>
@@ -893,7 +890,7 @@ namespace Sage.MINOVIO.ReportAccessor
 
     internal class APTableListForJobFilter : TableListForFilter
     {
-        #region Public Constructors public Constructors
+        #region Public Constructors
         /// <summary>
         /// Constructor
         /// </summary>
@@ -909,7 +906,7 @@ namespace Sage.MINOVIO.ReportAccessor
 
     internal class BLTableListForJobFilter : TableListForFilter
     {
-        #region Public Constructors public Constructors
+        #region Public Constructors
         /// <summary>
         /// Constructor
         /// </summary>
@@ -924,7 +921,7 @@ namespace Sage.MINOVIO.ReportAccessor
 
     internal class CMTableListForJobFilter : TableListForFilter
     {
-        #region Public Constructors public Constructors
+        #region Public Constructors
         /// <summary>
         /// Constructor
         /// </summary>
@@ -938,7 +935,7 @@ namespace Sage.MINOVIO.ReportAccessor
 
     internal class CNTableListForJobFilter : TableListForFilter
     {
-        #region Public Constructors public Constructors
+        #region Public Constructors
         /// <summary>
         /// Constructor
         /// </summary>
@@ -952,7 +949,7 @@ namespace Sage.MINOVIO.ReportAccessor
 
     internal class EQTableListForJobFilter : TableListForFilter
     {
-        #region Public Constructors public Constructors
+        #region Public Constructors
         /// <summary>
         /// Constructor
         /// </summary>
@@ -966,7 +963,7 @@ namespace Sage.MINOVIO.ReportAccessor
 
     internal class GLTableListForJobFilter : TableListForFilter
     {
-        #region Public Constructors public Constructors
+        #region Public Constructors
         /// <summary>
         /// Constructor
         /// </summary>
@@ -980,7 +977,7 @@ namespace Sage.MINOVIO.ReportAccessor
 
     internal class IATableListForJobFilter : TableListForFilter
     {
-        #region Public Constructors public Constructors
+        #region Public Constructors
         /// <summary>
         /// Constructor
         /// </summary>
@@ -994,7 +991,7 @@ namespace Sage.MINOVIO.ReportAccessor
 
     internal class JCTableListForJobFilter : TableListForFilter
     {
-        #region Public Constructors public Constructors
+        #region Public Constructors
         /// <summary>
         /// Constructor
         /// </summary>
@@ -1012,7 +1009,7 @@ namespace Sage.MINOVIO.ReportAccessor
 
     internal class PJTableListForJobFilter : TableListForFilter
     {
-        #region Public Constructors public Constructors
+        #region Public Constructors
         /// <summary>
         /// Constructor
         /// </summary>
@@ -1026,7 +1023,7 @@ namespace Sage.MINOVIO.ReportAccessor
 
     internal class PMTableListForJobFilter : TableListForFilter
     {
-        #region Public Constructors public Constructors
+        #region Public Constructors
         /// <summary>
         /// Constructor
         /// </summary>
@@ -1040,7 +1037,7 @@ namespace Sage.MINOVIO.ReportAccessor
 
     internal class PRTableListForJobFilter : TableListForFilter
     {
-        #region Public Constructors public Constructors
+        #region Public Constructors
         /// <summary>
         /// Constructor
         /// </summary>
@@ -1054,7 +1051,7 @@ namespace Sage.MINOVIO.ReportAccessor
 
     internal class RTTableListForJobFilter : TableListForFilter
     {
-        #region Public Constructors public Constructors
+        #region Public Constructors
         /// <summary>
         /// Constructor
         /// </summary>
@@ -1068,7 +1065,7 @@ namespace Sage.MINOVIO.ReportAccessor
 
     internal class TCTableListForJobFilter : TableListForFilter
     {
-        #region Public Constructors public Constructors
+        #region Public Constructors
         /// <summary>
         /// Constructor
         /// </summary>
@@ -1082,7 +1079,7 @@ namespace Sage.MINOVIO.ReportAccessor
 
     internal class TXTableListForJobFilter : TableListForFilter
     {
-        #region Public Constructors public Constructors
+        #region Public Constructors
         /// <summary>
         /// Constructor
         /// </summary>
@@ -1096,7 +1093,7 @@ namespace Sage.MINOVIO.ReportAccessor
 
     internal class APTableListForVendorFilter : TableListForFilter
     {
-        #region Public Constructors public Constructors
+        #region Public Constructors
         /// <summary>
         /// Constructor
         /// </summary>
@@ -1112,7 +1109,7 @@ namespace Sage.MINOVIO.ReportAccessor
 
     internal class ARTableListForVendorFilter : TableListForFilter
     {
-        #region Public Constructors public Constructors
+        #region Public Constructors
         /// <summary>
         /// Constructor
         /// </summary>
@@ -1126,7 +1123,7 @@ namespace Sage.MINOVIO.ReportAccessor
 
     internal class ABTableListForVendorFilter : TableListForFilter
     {
-        #region Public Constructors public Constructors
+        #region Public Constructors
         /// <summary>
         /// Constructor
         /// </summary>
@@ -1140,7 +1137,7 @@ namespace Sage.MINOVIO.ReportAccessor
 
     internal class BLTableListForVendorFilter : TableListForFilter
     {
-        #region Public Constructors public Constructors
+        #region Public Constructors
         /// <summary>
         /// Constructor
         /// </summary>
@@ -1154,7 +1151,7 @@ namespace Sage.MINOVIO.ReportAccessor
 
     internal class CMTableListForVendorFilter : TableListForFilter
     {
-        #region Public Constructors public Constructors
+        #region Public Constructors
         /// <summary>
         /// Constructor
         /// </summary>
@@ -1168,7 +1165,7 @@ namespace Sage.MINOVIO.ReportAccessor
 
     internal class CNTableListForVendorFilter : TableListForFilter
     {
-        #region Public Constructors public Constructors
+        #region Public Constructors
         /// <summary>
         /// Constructor
         /// </summary>
@@ -1182,7 +1179,7 @@ namespace Sage.MINOVIO.ReportAccessor
 
     internal class EQTableListForVendorFilter : TableListForFilter
     {
-        #region Public Constructors public Constructors
+        #region Public Constructors
         /// <summary>
         /// Constructor
         /// </summary>
@@ -1196,7 +1193,7 @@ namespace Sage.MINOVIO.ReportAccessor
 
     internal class GLTableListForVendorFilter : TableListForFilter
     {
-        #region Public Constructors public Constructors
+        #region Public Constructors
         /// <summary>
         /// Constructor
         /// </summary>
@@ -1210,7 +1207,7 @@ namespace Sage.MINOVIO.ReportAccessor
 
     internal class IATableListForVendorFilter : TableListForFilter
     {
-        #region Public Constructors public Constructors
+        #region Public Constructors
         /// <summary>
         /// Constructor
         /// </summary>
@@ -1224,7 +1221,7 @@ namespace Sage.MINOVIO.ReportAccessor
 
     internal class JCTableListForVendorFilter : TableListForFilter
     {
-        #region Public Constructors public Constructors
+        #region Public Constructors
         /// <summary>
         /// Constructor
         /// </summary>
@@ -1239,7 +1236,7 @@ namespace Sage.MINOVIO.ReportAccessor
 
     internal class PJTableListForVendorFilter : TableListForFilter
     {
-        #region Public Constructors public Constructors
+        #region Public Constructors
         /// <summary>
         /// Constructor
         /// </summary>
@@ -1253,7 +1250,7 @@ namespace Sage.MINOVIO.ReportAccessor
 
     internal class PMTableListForVendorFilter : TableListForFilter
     {
-        #region Public Constructors public Constructors
+        #region Public Constructors
         /// <summary>
         /// Constructor
         /// </summary>
@@ -1267,7 +1264,7 @@ namespace Sage.MINOVIO.ReportAccessor
 
     internal class PRTableListForVendorFilter : TableListForFilter
     {
-        #region Public Constructors public Constructors
+        #region Public Constructors
         /// <summary>
         /// Constructor
         /// </summary>
@@ -1281,7 +1278,7 @@ namespace Sage.MINOVIO.ReportAccessor
 
     internal class RTTableListForVendorFilter : TableListForFilter
     {
-        #region Public Constructors public Constructors
+        #region Public Constructors
         /// <summary>
         /// Constructor
         /// </summary>
@@ -1295,7 +1292,7 @@ namespace Sage.MINOVIO.ReportAccessor
 
     internal class TCTableListForVendorFilter : TableListForFilter
     {
-        #region Public Constructors public Constructors
+        #region Public Constructors
         /// <summary>
         /// Constructor
         /// </summary>
@@ -1309,7 +1306,7 @@ namespace Sage.MINOVIO.ReportAccessor
 
     internal class TXTableListForVendorFilter : TableListForFilter
     {
-        #region Public Constructors public Constructors
+        #region Public Constructors
         /// <summary>
         /// Constructor
         /// </summary>
