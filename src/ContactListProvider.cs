@@ -221,19 +221,19 @@ namespace Sage.MINOVIO.ReportAccessor
                             };
                             // now find and get the address
                             selectStr = "ACTID = '" + cctid.Replace("'", "''") + "'";
-                            DataRow[] rowsTradeAddresses = tableAddresses.Select(selectStr);
+                            DataRow[] rowsAddresses = tableAddresses.Select(selectStr);
                             // Address fields are copied only when exactly one address row matches.
                             // With zero matches or with duplicates, the address fields stay unset.
-                            if (rowsTradeAddresses.Length == 1)
+                            if (rowsAddresses.Length == 1)
                             {
-                                contact.Address1 = rowsTradeAddresses[0]["AADD1"].ToString();
-                                contact.Address2 = rowsTradeAddresses[0]["AADD2"].ToString();
-                                contact.Address3 = rowsTradeAddresses[0]["AADD3"].ToString();
-                                contact.Address4 = rowsTradeAddresses[0]["AADD4"].ToString();
-                                contact.City = rowsTradeAddresses[0]["ACITY"].ToString();
-                                contact.State = rowsTradeAddresses[0]["ASTATE"].ToString();
-                                contact.PostalCode = rowsTradeAddresses[0]["APSTLCD"].ToString();
-                                contact.Country = rowsTradeAddresses[0]["ACNTRY"].ToString();
+                                contact.Address1 = rowsAddresses[0]["AADD1"].ToString();
+                                contact.Address2 = rowsAddresses[0]["AADD2"].ToString();
+                                contact.Address3 = rowsAddresses[0]["AADD3"].ToString();
+                                contact.Address4 = rowsAddresses[0]["AADD4"].ToString();
+                                contact.City = rowsAddresses[0]["ACITY"].ToString();
+                                contact.State = rowsAddresses[0]["ASTATE"].ToString();
+                                contact.PostalCode = rowsAddresses[0]["APSTLCD"].ToString();
+                                contact.Country = rowsAddresses[0]["ACNTRY"].ToString();
                             }
                             contacts.Add(contact.GetAsCompany());
                         }

@@ -36,7 +36,7 @@ namespace Sage.MINOVIO.ReportAccessor
 
         #endregion // Properties.
 
-        #region Comparing to object for conversion
+        #region Conversion to data contract objects
 
         private PersonContact GetPersonContact()
         {
